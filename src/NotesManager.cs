@@ -3,9 +3,7 @@ using UnityEngine;
 using System.Text;
 using System;
 using Evvezo.Piano;
-using Evvezo.Utils;
 using Evvezo.Midi.Configs;
-using Midi.Configs;
 using Evvezo.Data;
 
 public class NotesManager : MonoBehaviour
@@ -138,7 +136,7 @@ public class NotesManager : MonoBehaviour
                 if (noteDatas[i].stringIndex == SWITCH_NOTE && switchBgColor)
                 {
                     isMidiSwitchBg = true;
-                    if (i - 1 > 0 && Mathf.Approximately(noteDatas[i - 1].timeAppear, noteDatas[i].timeAppear))
+                    if (i - 1 >= 0 && Mathf.Approximately(noteDatas[i - 1].timeAppear, noteDatas[i].timeAppear))
                     {
                         noteDatas[i - 1].stringIndex = SWITCH_NOTE;
                     }

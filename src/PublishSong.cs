@@ -76,7 +76,7 @@ public class PublishSong : PopupUI
 
         // The counter key includes the local date (yyyyMMdd), so each calendar day starts a fresh
         // count.
-        if (PlayerPrefs.GetInt("Upload_Count" + System.DateTime.Now.ToString("yyyyMMdd"), 0) > RemoteCfg.GetInt(RemoteCfg.Key.PublishSong_MaximumUploadPerDay))
+        if (PlayerPrefs.GetInt("Upload_Count" + System.DateTime.Now.ToString("yyyyMMdd"), 0) >= RemoteCfg.GetInt(RemoteCfg.Key.PublishSong_MaximumUploadPerDay))
         {
             OpenOverlayMessageAutoClose(LocalizationManager.instance.GetLocalizedValue("UPLOAD_LIMITED"), true);
             return;
@@ -129,7 +129,7 @@ public class PublishSong : PopupUI
                                 else
                                 {
                                     CompleteUpload(false, result2);
-                                    FirebaseSDK.instance.DeleteFile(song.GetLocalMp3Path());
+                                    FirebaseSDK.instance.DeleteFile(firebaseSong.GetID() + ".mp3");
                                 }
                             }, null);
                 }

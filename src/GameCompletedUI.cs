@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class GameCompletedUI : MonoBehaviour
+{
+    public GameObject unlockBall;
+}

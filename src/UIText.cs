@@ -1,0 +1,8 @@
+using UnityEngine.UI;
+
+/// <summary>
+/// A Text of the game's UI.
+/// </summary>
+public class UIText : Text
+{
+}
