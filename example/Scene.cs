@@ -90,7 +90,7 @@ public static class Scene
     public static GameObject Open(string name, string arg = null)
     {
         GameObject existing;
-        if (objects.TryGetValue(name, out existing) && existing != null && !(existing.GetComponent<PopupUI>() is PopupUI))
+        if (objects.TryGetValue(name, out existing) && existing != null && existing.GetComponent<PopupUI>() == null)
         {
             if (existing.GetComponent<PauseUI>() != null)
                 Time.timeScale = 0;
