@@ -39,51 +39,57 @@ public class FirebaseItemListing
         string[] words = Util.SplitWords(text);
         Dictionary<string, int> keys = new Dictionary<string, int>();
         int completedCount = 0;
+        if (words.Length == 0)
+            onCompleted(new List<FirebaseItem>());
         foreach (string word in words)
         {
             // OrderByValue with LimitToLast keeps, for each word, the highest-scored songs up to
             // maxList.
             FirebaseSDK.instance.db.Child("/SongKeywords/" + word).OrderByValue().LimitToLast(maxList).GetValueAsync().ContinueWith(task =>
             {                
-                if (task != null && !task.IsFaulted && !task.IsCanceled && task.IsCompleted)
+                // Replies may arrive on several threads at once.
+                lock (keys)
                 {
-                    if (task.Result != null && task.Result.ChildrenCount > 0)
+                    if (task != null && !task.IsFaulted && !task.IsCanceled && task.IsCompleted)
                     {
-                        foreach (DataSnapshot child in task.Result.Children)
+                        if (task.Result != null && task.Result.ChildrenCount > 0)
                         {
-                            int score = 0;
-                            int.TryParse(child.Value.ToString(), out score);
-                            if (keys.ContainsKey(child.Key))
+                            foreach (DataSnapshot child in task.Result.Children)
                             {
-                                // A song found by several words gets its first score multiplied by
-                                // 1.5 and truncated for each repeat. For example, 8 becomes 12,
-                                // then 18.
-                                keys[child.Key] = (int)(keys[child.Key] * 1.5f);
-                            }
-                            else
-                            {
-                                keys.Add(child.Key, score);
+                                int score = 0;
+                                int.TryParse(child.Value.ToString(), out score);
+                                if (keys.ContainsKey(child.Key))
+                                {
+                                    // A song found by several words gets its first score multiplied by
+                                    // 1.5 and truncated for each repeat. For example, 8 becomes 12,
+                                    // then 18.
+                                    keys[child.Key] = (int)(keys[child.Key] * 1.5f);
+                                }
+                                else
+                                {
+                                    keys.Add(child.Key, score);
+                                }
                             }
                         }
                     }
-                }
-                // Failed or empty word queries still count, so the callback runs once every word
-                // has answered.
-                completedCount += 1;
-                if (completedCount == words.Length)
-                {                    
-                    if (keys.Count > 0)
-                    {
-                        RawKeysToItems(keys, result => 
+                    // Failed or empty word queries still count, so the callback runs once every word
+                    // has answered.
+                    completedCount += 1;
+                    if (completedCount == words.Length)
+                    {                    
+                        if (keys.Count > 0)
                         {
-                            // The final order is by likes, not by keyword score.
-                            result.Sort((x, y) => y.likeCount.CompareTo(x.likeCount));
-                            onCompleted(result);
-                        });
-                    }
-                    else
-                    {
-                        onCompleted(new List<FirebaseItem>());
+                            RawKeysToItems(keys, result => 
+                            {
+                                // The final order is by likes, not by keyword score.
+                                result.Sort((x, y) => y.likeCount.CompareTo(x.likeCount));
+                                onCompleted(result);
+                            });
+                        }
+                        else
+                        {
+                            onCompleted(new List<FirebaseItem>());
+                        }
                     }
                 }
             });
@@ -106,25 +112,30 @@ public class FirebaseItemListing
     static void RawKeysToItems(Dictionary<string, int> keyDict, Action<List<FirebaseItem>> onCompleted)
     {
         List<FirebaseItem> items = new List<FirebaseItem>();
-        // Songs are requested in ascending score order.
-        var ordered = keyDict.OrderBy(x => x.Value);
+        // The maxList highest-scored songs are requested, in ascending score order.
+        var ordered = keyDict.OrderBy(x => x.Value).Skip(keyDict.Count - maxList);
         int itemDone = 0;
+        if (keyDict.Count == 0)
+            onCompleted(items);
         foreach (var key in ordered)
         {
             FirebaseSDK.instance.db.Child("/UserSongs/" + key.Key).GetValueAsync().ContinueWith(task2 => {
-                if (task2 != null && !task2.IsFaulted && !task2.IsCanceled)
+                lock (items)
                 {
-                    if (task2.IsCompleted && task2.Result != null && task2.Result.Exists)
+                    if (task2 != null && !task2.IsFaulted && !task2.IsCanceled)
                     {
-                        items.Add(new FirebaseItem(task2.Result));
+                        if (task2.IsCompleted && task2.Result != null && task2.Result.Exists)
+                        {
+                            items.Add(new FirebaseItem(task2.Result));
+                        }
                     }
-                }
-                itemDone += 1;
-                // Completion waits for min(key count, maxList) responses. Missing or failed reads
-                // count toward that total but add no item.
-                if (itemDone == Math.Min(ordered.Count(), maxList))
-                {
-                    onCompleted(items);
+                    itemDone += 1;
+                    // Completion waits for min(key count, maxList) responses. Missing or failed reads
+                    // count toward that total but add no item.
+                    if (itemDone == Math.Min(ordered.Count(), maxList))
+                    {
+                        onCompleted(items);
+                    }
                 }
             });
         }

@@ -34,9 +34,11 @@ public class GameSettings : PopupUI
 
     public void bpm_change()
     {
-        // On unparsable text TryParse writes 0 into Spawner.s.bpm, and that 0 is then prepared and
-        // saved.
-        float.TryParse(bpm.text, out Spawner.s.bpm);
+        // Unparsable text keeps the current tempo.
+        float value;
+        if (!float.TryParse(bpm.text, out value))
+            return;
+        Spawner.s.bpm = value;
         GameController.controller.GamePrepare();
         PlayerPrefs.SetFloat(GameController.controller.song.path + "bpm", Spawner.s.bpm);
 

@@ -55,7 +55,7 @@ public class SocialButtons : MonoBehaviour
     /// </summary>
     public void Share_Click()
     {
-        if (!isShared)
+        if (!isShared && CoreUser.instance.user != null)
         {
             CoreUser.instance.user.SaveShare(song);
             SetValue(song);
@@ -68,6 +68,8 @@ public class SocialButtons : MonoBehaviour
     /// </summary>
     public void Like_Click()
     {
+        if (CoreUser.instance.user == null)
+            return;
         if (!isLiked)
             CoreUser.instance.user.SaveLike(song);
         else

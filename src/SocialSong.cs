@@ -100,6 +100,7 @@ public class SocialSong : SongList
                     // With no liked songs the list stays empty and shows no message.
                     if (CoreUser.instance.user.likedList.Count > 0)
                     {
+                        loadingIcon.SetActive(true);
                         FirebaseItemListing.SearchByKeys(CoreUser.instance.user.likedList, (List<FirebaseItem> result) =>
                         {
                             ProcessData(result);
@@ -120,6 +121,10 @@ public class SocialSong : SongList
 
     public void Search()
     {
+        // A new search replaces the old results and message.
+        ResetList();
+        positionY += 80;
+        message.gameObject.SetActive(false);
         loadingIcon.SetActive(true);
         string text = searchBox.text;
         FirebaseItemListing.SearchByText(text, (List<FirebaseItem> result) =>

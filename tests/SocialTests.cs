@@ -12,6 +12,8 @@ public class SocialTests
         's4': {'name': 'Night Rock', 'likeCount': 7}},
       'SongKeywords': {'rock': {'s1': 6, 's2': 12, 's4': 7}, 'ballad': {'s2': 12}, 'night': {'s3': 0, 's4': 7}},
       'Users': {'u1': {'likedList': {'s1': true, 's3': true}}, 'u2': {}}}";
+    static readonly string Many = "{'UserSongs':{" + string.Join(",", Enumerable.Range(0, 22).Select(i => $"'k{i}':{{'name':'Song {i}','likeCount':{i}}}"))
+        + "},'SongKeywords':{'a':{" + string.Join(",", Enumerable.Range(0, 22).Select(i => $"'k{i}':{i}")) + "},'b':{'k0':0,'k1':1}}}";
 
     static SocialSong Open(string user = null, int tab = 0, string db = Db)
     {
@@ -25,7 +27,7 @@ public class SocialTests
     [Fact]
     public void TopTwentyListsTheMostLikedFirstInPooledRowsThatFollowTheScroll()
     {
-        var social = Open(db: "{'UserSongs':{" + string.Join(",", Enumerable.Range(0, 22).Select(i => $"'k{i}':{{'name':'Song {i}','likeCount':{i}}}")) + "}}");
+        var social = Open(db: Many);
         Assert.True(social.loadingIcon.activeSelf);
         Play.Run("tap SocialSong Tab_Click 2", "wait 0.02");
         Assert.Equal(0, SocialSong.tabId);
@@ -44,8 +46,8 @@ public class SocialTests
     public void LikedTabAsksForLoginElseListsTheUsersLikedSongs()
     {
         Assert.True(Open(null, 1).loginButton.activeSelf);
-        Open("u1", 1);
-        Play.Run("wait 0.02");
+        Assert.True(Open("u1", 1).loadingIcon.activeSelf);
+        Play.Run("tap SocialSong Tab_Click 0", "wait 0.02");
         Assert.Equal(new[] { "Rock Anthem OPEN", "Jazz Night OPEN" }, Play.Rows(SocialSong.instance));
         Assert.Empty(Play.Rows(Open("u2", 1)));
     }
@@ -60,6 +62,18 @@ public class SocialTests
         Play.Run("set SocialSong searchBox polka", "tap SocialSong Search", "wait 0.05");
         Assert.Empty(Play.Rows(social));
         Assert.Equal("No result", social.message.text);
+        Play.Run("set SocialSong searchBox rock", "tap SocialSong Search", "wait 0.05");
+        Assert.Equal(new[] { "Soft Rock Ballad OPEN", "Night Rock OPEN", "Rock Anthem OPEN" }, Play.Rows(social));
+        Assert.False(social.message.gameObject.activeSelf);
+        var row = social.container.Cast<Transform>().First(t => t.gameObject.activeSelf).GetComponent<SocialButtons>();
+        row.Like_Click();
+        row.Share_Click();
+        Assert.Equal("12", row.likeCountText.text);
+        Play.Run("set SocialSong searchBox ?", "tap SocialSong Search");
+        Assert.False(social.loadingIcon.activeSelf);
+        social = Open(null, 2, Many);
+        Play.Run("set SocialSong searchBox a b", "tap SocialSong Search", "wait 0.05");
+        Assert.Equal("Song 21 OPEN", Play.Rows(social)[0]);
     }
 
     [Fact]
