@@ -31,10 +31,9 @@ public class ChangeNotice : PopupUI {
         foreach (var song in RemoteCfg.instance.diffList.Values) {
             // The title, path and other fields carry over; only type and diamonds are set before
             // the song is stored locally as an open song.
-            var temp = song;
-            temp.type = SONGTYPE.OPEN.ToString();
-            temp.diamonds = -1;
-            RemoteFilesData.instance.AddSongLocal(temp);
+            song.type = SONGTYPE.OPEN.ToString();
+            song.diamonds = -1;
+            RemoteFilesData.instance.AddSongLocal(song);
         }
 
         RemoteCfg.instance.diffList.Clear();

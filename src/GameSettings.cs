@@ -57,8 +57,7 @@ public class GameSettings : PopupUI
         base.Close();
         if (UIController.ui != null)
         {
-            UIText txt = UIController.ui.songName;
-            txt.gameObject.SetActive(true);
+            UIController.ui.songName.gameObject.SetActive(true);
             GameObject ballui = UIController.ui.gameover.GetComponent<GameCompletedUI>().unlockBall.transform.Find("Container/Ball").gameObject;
             ballui.SetActive(true);
         }

@@ -46,13 +46,13 @@ public class PublishSong : PopupUI
     {
         if (CoreUser.instance.user != null)
         {
-            title.gameObject.SetActive(true);
-            facebookButton.gameObject.SetActive(false);
+            title.SetActive(true);
+            facebookButton.SetActive(false);
         }
         else
         {
-            title.gameObject.SetActive(false);
-            facebookButton.gameObject.SetActive(true);
+            title.SetActive(false);
+            facebookButton.SetActive(true);
         }
     }
 

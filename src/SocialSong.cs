@@ -75,7 +75,6 @@ public class SocialSong : SongList
     public void BuidList()
     {
         ResetList();
-        List<FirebaseItem> firebaseItems = new List<FirebaseItem>();
         message.gameObject.SetActive(false);
         switch (tabId)
         {
