@@ -119,14 +119,14 @@ public class FirebaseItemListing
             onCompleted(items);
         foreach (var key in ordered)
         {
-            FirebaseSDK.instance.db.Child("/UserSongs/" + key.Key).GetValueAsync().ContinueWith(task2 => {
+            FirebaseSDK.instance.db.Child("/UserSongs/" + key.Key).GetValueAsync().ContinueWith(task => {
                 lock (items)
                 {
-                    if (task2 != null && !task2.IsFaulted && !task2.IsCanceled)
+                    if (task != null && !task.IsFaulted && !task.IsCanceled)
                     {
-                        if (task2.IsCompleted && task2.Result != null && task2.Result.Exists)
+                        if (task.IsCompleted && task.Result != null && task.Result.Exists)
                         {
-                            items.Add(new FirebaseItem(task2.Result));
+                            items.Add(new FirebaseItem(task.Result));
                         }
                     }
                     itemDone += 1;

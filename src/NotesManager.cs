@@ -111,16 +111,16 @@ public class NotesManager : MonoBehaviour
         {
             if (!rawNote)
             {
-                float time = RemoteCfg.GetFloat(RemoteCfg.Key.Modify_MidiTime);
-                float _time = Mathf.Abs(time);
+                float offset = RemoteCfg.GetFloat(RemoteCfg.Key.Modify_MidiTime);
+                float offsetSize = Mathf.Abs(offset);
                 for (int i = 0; i < noteCount; i++)
                 {
                     // The offset only moves notes later than its own size, so a negative offset
                     // cannot push an early note below zero. With an offset of -0.5, a note at 0.3
                     // stays put and a note at 1.0 moves to 0.5.
-                    if (noteDatas[i].timeAppear > _time)
+                    if (noteDatas[i].timeAppear > offsetSize)
                     {
-                        noteDatas[i].timeAppear += time;
+                        noteDatas[i].timeAppear += offset;
                     }
                 }
             }
